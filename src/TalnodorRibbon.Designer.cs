@@ -31,6 +31,7 @@ namespace DorsaDex
             this.buttonDA = this.Factory.CreateRibbonButton();
             this.buttonDB = this.Factory.CreateRibbonButton();
             this.DevicesLayer = this.Factory.CreateRibbonGroup();
+            this.buttonTN = this.Factory.CreateRibbonButton();
             this.DevicesHardness = this.Factory.CreateRibbonGroup();
             this.buttonHN = this.Factory.CreateRibbonButton();
             this.buttonHK = this.Factory.CreateRibbonButton();
@@ -39,6 +40,7 @@ namespace DorsaDex
             this.TalnodorTab.SuspendLayout();
             this.DevicesForce.SuspendLayout();
             this.DevicesTorque.SuspendLayout();
+            this.DevicesLayer.SuspendLayout();
             this.DevicesHardness.SuspendLayout();
             this.DevicesSoundLevel.SuspendLayout();
             this.SuspendLayout();
@@ -115,8 +117,20 @@ namespace DorsaDex
             // 
             // DevicesLayer
             // 
+            this.DevicesLayer.Items.Add(this.buttonTN);
             this.DevicesLayer.Label = "Schichtdickenmessgeräte";
             this.DevicesLayer.Name = "DevicesLayer";
+            // 
+            // buttonTN
+            // 
+            this.buttonTN.ControlSize = Microsoft.Office.Core.RibbonControlSize.RibbonControlSizeLarge;
+            this.buttonTN.Image = global::DorsaDex.Properties.Resources.TN;
+            this.buttonTN.Label = "TN";
+            this.buttonTN.Name = "buttonTN";
+            this.buttonTN.ScreenTip = "Daten von Messgerät lesen";
+            this.buttonTN.ShowImage = true;
+            this.buttonTN.SuperTip = "Daten von einem TN-Schichtdickenmessgerät  in eine neue EXCEL-Tabelle einlesen.";
+            this.buttonTN.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.ButtonTN_Click);
             // 
             // DevicesHardness
             // 
@@ -177,6 +191,8 @@ namespace DorsaDex
             this.DevicesForce.PerformLayout();
             this.DevicesTorque.ResumeLayout(false);
             this.DevicesTorque.PerformLayout();
+            this.DevicesLayer.ResumeLayout(false);
+            this.DevicesLayer.PerformLayout();
             this.DevicesHardness.ResumeLayout(false);
             this.DevicesHardness.PerformLayout();
             this.DevicesSoundLevel.ResumeLayout(false);
@@ -192,5 +208,13 @@ namespace DorsaDex
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup DevicesHardness;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup DevicesLayer;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup DevicesSoundLevel;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonFL;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonFS;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonDA;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonDB;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonTN;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonHN;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonHK;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonSW;
     }
 }
