@@ -48,6 +48,21 @@ namespace DorsaDex.Tests
             return form.Text + ": " + (message ?? string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
         }
 
+        /// <summary>Starts the device on /dev/ttyUSB0 (or the port given) in the sandbox.</summary>
+        public static Devices.Device Plug(Devices.Device device, int port = 0)
+        {
+            device.Start("/dev/ttyUSB" + port);
+            return device;
+        }
+
+        /// <summary>A device's file with these lines.</summary>
+        public static string File(params string[] lines)
+        {
+            string path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllLines(path, lines);
+            return path;
+        }
+
         public static object[] Row(Worksheet sheet, int row, int columns)
         {
             return Enumerable.Range(1, columns).Select(c => sheet.Cells[row, c].Value2).ToArray();
