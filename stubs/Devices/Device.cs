@@ -42,6 +42,7 @@ namespace Devices
             switch (type)
             {
                 case "FL": return new FLDevice(file);
+                case "FS": return new FSDevice(file);
                 case "DA": case "DB": return new TorqueDevice(type, file);
                 default: throw new ArgumentException("Unknown device type " + type);
             }
