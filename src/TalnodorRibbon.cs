@@ -464,6 +464,7 @@ namespace DorsaDex
                 foreach (string sPortName in serialPorts)
                 {
                     ser.PortName = sPortName;
+                    bHN_D_Block = false;
                     try
                     {
                         ser.Open();
@@ -790,6 +791,7 @@ namespace DorsaDex
                 foreach (string sPortName in serialPorts)
                 {
                     ser.PortName = sPortName;
+                    bHK_Block = false;
                     try
                     {
                         ser.Open();
@@ -1037,6 +1039,7 @@ namespace DorsaDex
                 foreach (string sPortName in serialPorts)
                 {
                     ser.PortName = sPortName;
+                    bTN_Block = false;
                     try
                     {
                         ser.Open();
@@ -1233,6 +1236,7 @@ namespace DorsaDex
                 foreach (string sPortName in serialPorts)
                 {
                     ser.PortName = sPortName;
+                    bSU_Block = false;
                     try
                     {
                         ser.Open();

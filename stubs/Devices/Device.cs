@@ -43,6 +43,7 @@ namespace Devices
             {
                 case "FL": return new FLDevice(file);
                 case "FS": return new FSDevice(file);
+                case "HN": return new HNDevice(file);
                 case "DA": case "DB": return new TorqueDevice(type, file);
                 default: throw new ArgumentException("Unknown device type " + type);
             }
