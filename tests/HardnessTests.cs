@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using Devices;
 using Microsoft.Office.Interop.Excel;
 using Xunit;
@@ -43,6 +44,46 @@ namespace DorsaDex.Tests
 
                 Assert.Equal(new[] { "Messdaten-Import: Messgerät antwortet nicht." }, host.Shown);
                 Assert.Single(host.Sheets);
+            }
+        }
+   
+        [Fact]
+        public void HKImportsEachBlockWithItsDateDirectionAndMaterial()
+        {
+            using (Device quiet = Host.Plug(new FLDevice(Host.File("500N 9600")), 1))
+            using (Device device = Host.Plug(new HKDevice(Host.File("HK-D", "2026-03-14 2 5 512.3 498.0", "2025-11-02 4 8 610.0 605.5 598.5"))))
+            using (Host host = new Host())
+            {
+                host.Click("HK");
+
+                Assert.Empty(host.Shown);
+                Worksheet sheet = host.Sheets[0];
+                Assert.Equal(new object[] { "Messgerät:", "HK-D" }, Host.Row(sheet, 2, 2));
+                Assert.Equal(new object[] { "Nr", "Messwert", "Einheit", "Richtung", "Material", "Datum" }, Host.Row(sheet, 5, 6));
+                Assert.Equal(new object[] { "001 - 1/2", 512.3, "HL", "Horizontal", "Cast Aluminium Alloys", "14.03.2026" }, Host.Row(sheet, 6, 6));
+                Assert.Equal(new object[] { "001 - 2/2", 498.0, "HL", "Horizontal", "Cast Aluminium Alloys", "14.03.2026" }, Host.Row(sheet, 7, 6));
+                Assert.Equal(new object[] { "002 - 1/3", 610.0, "HL", "Up", "Wrought Copper", "02.11.2025" }, Host.Row(sheet, 8, 6));
+                Assert.Equal(new object[] { "002 - 2/3", 605.5, "HL", "Up", "Wrought Copper", "02.11.2025" }, Host.Row(sheet, 9, 6));
+                Assert.Equal(new object[] { "002 - 3/3", 598.5, "HL", "Up", "Wrought Copper", "02.11.2025" }, Host.Row(sheet, 10, 6));
+                Assert.Null(sheet.Cells[11, 1].Value2);
+            }
+        }
+
+        [Fact]
+        public void HKShowsDownForAnUnknownDirectionAndReportsADeviceThatFallsSilent()
+        {
+            using (Device device = Host.Plug(new HKDevice(Host.File("HK-D", "2026-03-14 7 0 500.0"))))
+            using (Host host = new Host())
+            {
+                host.Click("HK");
+                Assert.Equal(new object[] { 500.0, "HL", "Down", "Steel and Cast Steel" }, Host.Row(host.Sheets[0], 6, 5).Skip(1));
+            }
+
+            using (Device device = Host.Plug(new HKDevice(Host.File("HK-D", "2026-03-14 0 0 500.0")) { RepliesLeft = 1 }))
+            using (Host host = new Host())
+            {
+                host.Click("HK");
+                Assert.Equal(new[] { "Messdaten-Import: Messgerät antwortet nicht." }, host.Shown);
             }
         }
     }

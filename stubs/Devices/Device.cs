@@ -44,6 +44,7 @@ namespace Devices
                 case "FL": return new FLDevice(file);
                 case "FS": return new FSDevice(file);
                 case "HN": return new HNDevice(file);
+                case "HK": return new HKDevice(file);
                 case "DA": case "DB": return new TorqueDevice(type, file);
                 default: throw new ArgumentException("Unknown device type " + type);
             }

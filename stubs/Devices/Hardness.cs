@@ -49,4 +49,47 @@ namespace Devices
             return block.ToArray();
         }
     }
+
+    /// <summary>
+    /// File: "MODEL" (4 characters), then one block a line: date, direction code, material code
+    /// and the readings, such as "2026-03-14 2 5 512.3 498.0". It speaks in lines of hex
+    /// words, low byte first, each line ending in the sum of its characters.
+    /// </summary>
+    public class HKDevice : Device
+    {
+        public HKDevice(string file) : base(file)
+        {
+            Rate = 9600;
+        }
+
+        /// <summary>A request with a wrong checksum gets no answer.</summary>
+        protected override byte[] Answer(string received)
+        {
+            int start = received.LastIndexOf(':');
+            if (start < 0 || !received.EndsWith("\r\n") || received.Length - start < 9)
+                return null;
+            string body = received.Substring(start + 1, received.Length - start - 5);
+            if (Sum(body) != received.Substring(received.Length - 4, 2))
+                return null;
+            if (body == "4800")
+                return Frame("480C" + Lines[0]);
+            if (!body.StartsWith("510601") || body.Length != 10)
+                return null;
+            int block = int.Parse(body.Substring(8, 2) + body.Substring(6, 2), NumberStyles.HexNumber);
+            if (block == 0)
+                return Frame("510601" + Word(Lines.Length - 1));
+            if (block >= Lines.Length)
+                return null;
+            string[] f = Lines[block].Split(' ');
+            DateTime date = DateTime.ParseExact(f[0], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            return Frame("510601" + Word(block) + Word(f.Length - 3) + Word(date.Month) + Word(date.Day) + Word(date.Year - 2000) + Word(0) + Word(int.Parse(f[1])) + Word(int.Parse(f[2])) + Word(0) + Word(0)
+                + string.Concat(f.Skip(3).Select(r => Word((int)Math.Round(double.Parse(r, CultureInfo.InvariantCulture) * 10)))));
+        }
+
+        private static string Word(int value) => (value & 0xFF).ToString("X2") + ((value >> 8) & 0xFF).ToString("X2");
+
+        private static string Sum(string text) => ((byte)text.Sum(c => c)).ToString("X2");
+
+        private static byte[] Frame(string body) => Ascii(":" + body + Sum(body) + "\r\n");
+    }
 }
