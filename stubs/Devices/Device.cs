@@ -45,6 +45,7 @@ namespace Devices
                 case "FS": return new FSDevice(file);
                 case "HN": return new HNDevice(file);
                 case "HK": return new HKDevice(file);
+                case "TN": return new TNDevice(file);
                 case "DA": case "DB": return new TorqueDevice(type, file);
                 default: throw new ArgumentException("Unknown device type " + type);
             }
