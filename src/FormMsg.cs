@@ -11,5 +11,16 @@ namespace DorsaDex
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The caller refreshes the form while it keeps the UI thread busy, so the labels are
+        /// painted at once too.
+        /// </summary>
+        public override void Refresh()
+        {
+            base.Refresh();
+            foreach (Control control in Controls)
+                control.Update();
+        }
     }
 }

@@ -46,6 +46,7 @@ namespace Devices
                 case "HN": return new HNDevice(file);
                 case "HK": return new HKDevice(file);
                 case "TN": return new TNDevice(file);
+                case "SU": return new SUDevice(file);
                 case "DA": case "DB": return new TorqueDevice(type, file);
                 default: throw new ArgumentException("Unknown device type " + type);
             }
