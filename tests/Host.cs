@@ -55,10 +55,10 @@ namespace DorsaDex.Tests
             return device;
         }
 
-        /// <summary>A device's file with these lines.</summary>
+        /// <summary>A device's file with these lines, in the sandbox's /dev, which goes with the sandbox.</summary>
         public static string File(params string[] lines)
         {
-            string path = System.IO.Path.GetTempFileName();
+            string path = "/dev/shm/" + Guid.NewGuid();
             System.IO.File.WriteAllLines(path, lines);
             return path;
         }
