@@ -21,7 +21,7 @@ namespace Devices
             if (received.EndsWith("!"))
                 return Ascii("FL " + model + "\n");
             if (received.EndsWith("d"))
-                return Ascii(string.Concat(Lines.Skip(1).Select((line, i) => (i + 1).ToString("000") + " C: " + Signed(line.Split(' ')[0]) + " " + line.Split(' ')[1] + "\n")) + "\n");
+                return Ascii(string.Concat(Lines.Skip(1).Select(line => line.Split(' ')).Select((r, i) => (i + 1).ToString("000") + " C: " + Signed(r[0]) + " " + r[1] + "\n")) + "\n");
             return null;
         }
 
