@@ -223,14 +223,19 @@ namespace DorsaDex
 
         /// <summary>
         /// DataReceived fires on a thread-pool thread, so the dialog is changed only through
-        /// BeginInvoke on its own UI thread. Setting DialogResult ends ShowDialog with OK.
+        /// BeginInvoke on its own UI thread. Setting DialogResult ends ShowDialog with OK. Data
+        /// that arrives while no dialog is shown (none yet, an earlier one, or the new one before
+        /// its window exists) finds no window and is left alone.
         /// </summary>
         private static void DataReceivedHandler(
                         object sender,
                         SerialDataReceivedEventArgs e)
         {
-            waitDlg.BeginInvoke(new MethodInvoker(() => waitDlg.DialogResult = DialogResult.OK));
-            waitDlg.BeginInvoke(new MethodInvoker(waitDlg.Close));
+            FSWaitForData dlg = waitDlg;
+            if (dlg == null || !dlg.IsHandleCreated)
+                return;
+            dlg.BeginInvoke(new MethodInvoker(() => dlg.DialogResult = DialogResult.OK));
+            dlg.BeginInvoke(new MethodInvoker(dlg.Close));
             return;
         }
 
@@ -298,10 +303,12 @@ namespace DorsaDex
                                             // data is read, so incoming lines cannot close the
                                             // dialog again.
                                             ser.DataReceived -= new SerialDataReceivedEventHandler(DataReceivedHandler);
+                                            waitDlg.Dispose();
                                         }
                                         else
                                         {
                                             ser.DataReceived -= new SerialDataReceivedEventHandler(DataReceivedHandler);
+                                            waitDlg.Dispose();
                                             // Cancel leaves the baud loop for this port. The next
                                             // port is still probed.
                                             break;
@@ -318,9 +325,10 @@ namespace DorsaDex
                                             {
                                                 string[] strNameFile = strResponse.Split(new[] { '.' });
                                                 // Only names with exactly "csv" after the first dot
-                                                // are imported. For a name containing several dots,
-                                                // the part before the first dot becomes the sheet
-                                                // name.
+                                                // are imported, into the sheet named by the part
+                                                // before that dot. Any other file is skipped with its
+                                                // data lines, and the line after them is tested as
+                                                // the next file name.
                                                 if (strNameFile[1] == "csv")
                                                 {
                                                     Excel.Worksheet worksheet = null;
@@ -380,6 +388,13 @@ namespace DorsaDex
                                                             }
                                                         }
                                                     }
+                                                }
+                                                else
+                                                {
+                                                    do
+                                                    {
+                                                        strResponse = ser.ReadLine().Trim('\r');
+                                                    } while (strResponse.Substring(0, 2) == "LC");
                                                 }
                                             }
                                         }
@@ -871,7 +886,7 @@ namespace DorsaDex
                                             // Readings are stored in tenths. For example, the word
                                             // "E803" is 1000 and gives 100.0.
                                             double dHardness = (double)GetIntFromWordString(strBlock.Substring(43 + 4 * i, 4)) / 10.0;
-                                            worksheetHK.Cells[iRow, 2].NumberFormat = "#0,0";
+                                            worksheetHK.Cells[iRow, 2].NumberFormatLocal = "#0,0";
                                             worksheetHK.Cells[iRow, 2].Value2 = dHardness;
                                             worksheetHK.Cells[iRow, 3].Value2 = "HL";
                                             // Direction and material are read from the block, not
@@ -1148,7 +1163,7 @@ namespace DorsaDex
                                             else if (strType == "TN 80-0.01")
                                                 dValue = BitConverter.ToUInt16(mess, 4 + 2 * j) / 100.0;
 
-                                            worksheetTN.Cells[iRow, 2].NumberFormat = "#0,00";
+                                            worksheetTN.Cells[iRow, 2].NumberFormatLocal = "#0,00";
                                             worksheetTN.Cells[iRow, 2].Value2 = dValue;
                                             worksheetTN.Cells[iRow, 3].Value2 = "mm";
                                             iRow++;
@@ -1334,6 +1349,13 @@ namespace DorsaDex
                                     MessageBox.Show("Messgerät antwortet nicht.", "Messdaten-Import", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     break;
                                 }
+                            }
+                            finally
+                            {
+                                // Whatever the reply or the failure, the form and Excel's window
+                                // are let go before the next port.
+                                frmMsg.Dispose();
+                                wrapper.ReleaseHandle();
                             }
                         }
                     }

@@ -13,17 +13,25 @@ namespace DorsaDex.Tests
         private static DialogResult? DataReceived(Form form)
         {
             if (form is FSWaitForData)
-                typeof(TalnodorRibbon).GetMethod("DataReceivedHandler", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null, null });
+                RaiseDataReceived();
             return null;
+        }
+
+        private static void RaiseDataReceived()
+        {
+            typeof(TalnodorRibbon).GetMethod("DataReceivedHandler", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null, null });
         }
 
         [Fact]
         public void FSWaitsForTheDeviceThenWritesOneSheetPerFile()
         {
-            using (Device device = Host.Plug(new FSDevice(Host.File("115200 4711 FS-500", "Zug1.csv", "12.50 N", "13.10 N", "Druck1.csv", "-4.20 N", "-4.35 kN"))))
+            // A file whose name has another dot is skipped with its readings.
+            using (Device device = Host.Plug(new FSDevice(Host.File("115200 4711 FS-500", "Zug1.csv", "12.50 N", "13.10 N", "Zug.2.csv", "9.99 N", "Druck1.csv", "-4.20 N", "-4.35 kN"))))
             using (Host host = new Host())
             {
                 host.Click("FS", DataReceived);
+                // Data that arrives once the dialog is gone finds no dialog to close.
+                RaiseDataReceived();
 
                 Assert.Equal(new[] { "Messdaten-Import: Messgerät: FS-500 Seriennummer: 4711 Schnittstelle: /dev/ttyUSB0 Bitte die Datenübertragung am Messgerät starten. Abbrechen" }, host.Shown);
                 Assert.Equal(new[] { "Druck1", "Zug1", "Tabelle1" }, host.Sheets.Select(s => s.Name));

@@ -61,6 +61,7 @@ namespace DorsaDex.Tests
                 Assert.Equal(new object[] { "Messgerät:", "HK-D" }, Host.Row(sheet, 2, 2));
                 Assert.Equal(new object[] { "Nr", "Messwert", "Einheit", "Richtung", "Material", "Datum" }, Host.Row(sheet, 5, 6));
                 Assert.Equal(new object[] { "001 - 1/2", 512.3, "HL", "Horizontal", "Cast Aluminium Alloys", "14.03.2026" }, Host.Row(sheet, 6, 6));
+                Assert.Equal("512,3", sheet.Cells[6, 2].Text);
                 Assert.Equal(new object[] { "001 - 2/2", 498.0, "HL", "Horizontal", "Cast Aluminium Alloys", "14.03.2026" }, Host.Row(sheet, 7, 6));
                 Assert.Equal(new object[] { "002 - 1/3", 610.0, "HL", "Up", "Wrought Copper", "02.11.2025" }, Host.Row(sheet, 8, 6));
                 Assert.Equal(new object[] { "002 - 2/3", 605.5, "HL", "Up", "Wrought Copper", "02.11.2025" }, Host.Row(sheet, 9, 6));

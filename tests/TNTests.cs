@@ -22,6 +22,7 @@ namespace DorsaDex.Tests
                 Assert.Equal(new object[] { "Messgerät:", model }, Host.Row(sheet, 2, 2));
                 Assert.Equal(new object[] { "Nr", "Messwert", "Einheit" }, Host.Row(sheet, 5, 3));
                 Assert.Equal(new object[] { "F00 - 1/2", first, "mm" }, Host.Row(sheet, 6, 3));
+                Assert.Equal("0,12", sheet.Cells[6, 2].Text);
                 Assert.Equal(new object[] { "F00 - 2/2", second, "mm" }, Host.Row(sheet, 7, 3));
                 Assert.Equal(new object[] { "F01 - 1/1", third, "mm" }, Host.Row(sheet, 8, 3));
                 Assert.Null(sheet.Cells[9, 1].Value2);

@@ -84,7 +84,7 @@ namespace ExcelStandIn
                 foreach (var cell in sheet.Data)
                 {
                     DataGridViewCell view = grid.Rows[cell.Key.Row - 1].Cells[cell.Key.Column - 1];
-                    view.Value = cell.Value.Value2;
+                    view.Value = sheet.Cells[cell.Key.Row, cell.Key.Column].Text;
                     if (true.Equals(cell.Value.Bold))
                         view.Style.Font = new System.Drawing.Font(Font.FontFamily, Convert.ToSingle(cell.Value.Size), FontStyle.Bold);
                 }

@@ -1,6 +1,6 @@
 // Stand-in for Excel's object model (Microsoft.Office.Interop.Excel). Excel is the add-in's host
-// and is not rebuilt: this keeps only the members that the add-in calls, and they work on cells
-// kept in memory.
+// and is not rebuilt: this keeps only the members that the add-in calls, and Range.Text, which
+// its window and the tests read; they work on cells kept in memory.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -163,6 +163,20 @@ namespace Microsoft.Office.Interop.Excel
             get { return Get()?.NumberFormat ?? "General"; }
             set { Set(c => c.NumberFormat = value); }
         }
+
+        /// <summary>The number format in the codes of this Excel's language, German, where ',' and '.' trade places with the English codes of NumberFormat.</summary>
+        public object NumberFormatLocal
+        {
+            get { return Local((string)NumberFormat); }
+            set { NumberFormat = Local((string)value); }
+        }
+
+        /// <summary>The value as the cell shows it: a number in its number format, with German separators.</summary>
+        public string Text => Value2 is double number && !"General".Equals(NumberFormat) ? number.ToString((string)NumberFormat, German) : Convert.ToString(Value2, German);
+
+        private static readonly CultureInfo German = CultureInfo.GetCultureInfo("de-DE");
+
+        private static string Local(string format) => new string(format.Select(c => c == ',' ? '.' : c == '.' ? ',' : c).ToArray());
 
         public Font Font => new Font(this);
 
