@@ -33,10 +33,10 @@ namespace DorsaDex
 
         private void TalnodorRibbon_Load(object sender, Ribbon.RibbonUIEventArgs e)
         {
-            // Despite the variable name, this is the all-users application data folder, which all
-            // users of the PC share. CreateDirectory does nothing if the folder already exists.
-            string myDocuments = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            logFolder = Path.Combine(myDocuments, "AFI2");
+            // This is the all-users application data folder, which all users of the PC share.
+            // CreateDirectory does nothing if the folder already exists.
+            string commonAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            logFolder = Path.Combine(commonAppData, "AFI2");
             System.IO.Directory.CreateDirectory(logFolder);
         }
 
@@ -375,15 +375,15 @@ namespace DorsaDex
                                                     {
                                                         if(strResponse.Substring(0,2) == "LC")
                                                         {
-                                                            string[] strNotVideo = strResponse.Split(new[] { '\t' });
+                                                            string[] strFields = strResponse.Split(new[] { '\t' });
                                                             // Only tab-separated lines with exactly three fields
                                                             // are written. Others are skipped without advancing
                                                             // the row.
-                                                            if (strNotVideo.Length == 3)
+                                                            if (strFields.Length == 3)
                                                             {
-                                                                worksheet.Cells[iRow, 1].Value2 = strNotVideo[0];
-                                                                worksheet.Cells[iRow, 2].Value2 = strNotVideo[1];
-                                                                worksheet.Cells[iRow, 3].Value2 = strNotVideo[2];
+                                                                worksheet.Cells[iRow, 1].Value2 = strFields[0];
+                                                                worksheet.Cells[iRow, 2].Value2 = strFields[1];
+                                                                worksheet.Cells[iRow, 3].Value2 = strFields[2];
                                                                 iRow++;
                                                             }
                                                         }
@@ -594,8 +594,8 @@ namespace DorsaDex
                                                 // is masked out. A value with no matching case
                                                 // leaves strMaterial null, which writes an empty
                                                 // cell.
-                                                iDirection = bufferReading[2] & 0xF8;
-                                                switch (iDirection)
+                                                Int32 iMaterial = bufferReading[2] & 0xF8;
+                                                switch (iMaterial)
                                                 {
                                                     case 0x00:
                                                         HNDRecord.strMaterial = "Steel&Cast Steel";
@@ -1024,7 +1024,7 @@ namespace DorsaDex
         /// <summary>
         /// Returns the XOR of count bytes starting at start. An empty range (count 0) gives 0.
         /// </summary>
-        private byte CalcXorCecksum(byte[] buffer, int start, int count)
+        private byte CalcXorChecksum(byte[] buffer, int start, int count)
         {
             byte cs = 0;
             for (int i = 0; i < count; i++)
@@ -1131,7 +1131,7 @@ namespace DorsaDex
                                         // Bytes 1..7 are XORed while index 7 is still 0, so the
                                         // checksum covers the command, length and group number.
                                         // The start marker 0xAA and end marker 0xBB are excluded.
-                                        readGroup[7] = CalcXorCecksum(readGroup, 1, 7);
+                                        readGroup[7] = CalcXorChecksum(readGroup, 1, 7);
                                         ser.Write(readGroup, 0, 9);
                                         mess = ReadBytes(ser, 8);
                                         UInt16 iValueCount = BitConverter.ToUInt16(mess, 4);
@@ -1141,7 +1141,7 @@ namespace DorsaDex
                                         // Bytes 1..5 are XORed while index 6 is still 0, which
                                         // leaves out the markers in the same way as the group
                                         // request.
-                                        readValues[6] = CalcXorCecksum(readValues, 1, 5);
+                                        readValues[6] = CalcXorChecksum(readValues, 1, 5);
                                         ser.Write(readValues, 0, 8);
                                         // The reply holds 6 bytes of framing plus 4 bytes per
                                         // value (float) or 2 bytes per value (scaled integer). For
