@@ -57,8 +57,7 @@ namespace DorsaDex
             Byte[] data = new Byte[byteCount];
             while (CumulativeBytes < byteCount)
             {
-                int Step = ser.Read(data, CumulativeBytes, byteCount - CumulativeBytes);
-                CumulativeBytes += Step;
+                CumulativeBytes += ser.Read(data, CumulativeBytes, byteCount - CumulativeBytes);
             }
             return data;
         }
@@ -885,7 +884,7 @@ namespace DorsaDex
 
                                             // Readings are stored in tenths. For example, the word
                                             // "E803" is 1000 and gives 100.0.
-                                            double dHardness = (double)GetIntFromWordString(strBlock.Substring(43 + 4 * i, 4)) / 10.0;
+                                            double dHardness = GetIntFromWordString(strBlock.Substring(43 + 4 * i, 4)) / 10.0;
                                             worksheetHK.Cells[iRow, 2].NumberFormatLocal = "#0,0";
                                             worksheetHK.Cells[iRow, 2].Value2 = dHardness;
                                             worksheetHK.Cells[iRow, 3].Value2 = "HL";
